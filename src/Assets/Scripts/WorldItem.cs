@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class WorldItem : MonoBehaviour
+{
+    public Text Name;
+    public Button PlayButton;
+}

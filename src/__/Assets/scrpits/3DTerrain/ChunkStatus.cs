@@ -1,0 +1,7 @@
+public enum ChunkStatus
+{
+    Unload,
+    Calced,
+    BlockLoading,
+    BlockLoaded
+}
