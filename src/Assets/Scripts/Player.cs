@@ -224,7 +224,7 @@ public class Player : MonoBehaviour {
             }
             for (int cx = loadRegion.cx0; cx <= loadRegion.cx1; cx++) {
                 for (int cz = loadRegion.cz0; cz <= loadRegion.cz1; cz++) {
-                    if (map.getChunkStatus(cx, cz) <= Map.chunkStatus.onlyCalced) {
+                    if (map.getChunkStatus(cx, cz) <= ChunkStatus.Calced) {
                         map.loadChunk(cx, cz);
                     }
                 }
