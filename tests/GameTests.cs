@@ -139,13 +139,124 @@ public class GameTests
     [Fact]
     public void EnteringAWorldLoadsTheChunksAroundTheSavedPlace()
     {
-        data.NewWorld("w", "", 0f);
-        data.SavePlayerInfo("w", new Data.PlayerInfo(new Vector3(40f, 200f, -20f), Vector3.zero, Vector3.zero, true));
-        Host.Start();
-        Run("click ToWorldList", "play 1");
+        EnterAt(new Vector3(40f, 200f, -20f), true);
         Assert.Equal(new Vector3(40f, 200f, -20f), player.transform.position);
         for (int cx = 1; cx <= 3; cx++)
             for (int cz = -3; cz <= -1; cz++)
                 Assert.Equal(ChunkStatus.BlockLoaded, map.getChunkStatus(cx, cz));
+    }
+
+    [Fact]
+    public void PlayerFallsOntoTheGroundAndStops()
+    {
+        Enter("w");
+        Run("wait 180");
+        Assert.Equal(Top(8, 8) + 1.5f, player.transform.position.y, 3);
+        Assert.Equal("collisionFlags: Below", player.collisionText.text);
+    }
+
+    [Fact]
+    public void KeysWalkAndSprint()
+    {
+        EnterAt(new Vector3(8f, 200f, 8f), false);
+        Run("hold W 30");
+        Assert.Equal(9.5f, player.transform.position.z, 3);
+        Run("hold A+LeftControl 30");
+        Assert.Equal(5.5f, player.transform.position.x, 3);
+    }
+
+    [Fact]
+    public void MouseTurnsAndPitchIsClamped()
+    {
+        EnterAt(new Vector3(8f, 200f, 8f), true);
+        Run("look 10 100");
+        Assert.Equal("rotation: (-89, 30, 0)", player.rotationText.text);
+    }
+
+    [Fact]
+    public void SpaceJumpsAndTwiceTogglesFlightWhereSpaceRisesAndShiftSinks()
+    {
+        Enter("w");
+        Run("wait 180", "hold Space 1");
+        Assert.Equal("velocity: (0, 4, 0)", player.velocityText.text);
+        Run("wait 1", "hold Space 1");
+        Assert.Equal("fly: True", player.flyText.text);
+        float y = player.transform.position.y;
+        Run("hold Space 60");
+        Assert.Equal(y + 5f, player.transform.position.y, 3);
+        Run("hold LeftShift 30");
+        Assert.Equal(y + 2.5f, player.transform.position.y, 3);
+    }
+
+    // flies up two blocks above the ground, looking down
+    static int HoverAboveTheGround()
+    {
+        Enter("w");
+        Run("wait 180", "hold Space 1", "wait 1", "hold Space 1", "hold Space 24", "look 0 -40", "wait 30");
+        return Top(8, 8);
+    }
+
+    [Fact]
+    public void MouseBreaksTheBlockAimedAtAndPlacesStoneButNotIntoThePlayer()
+    {
+        Enter("w");
+        Run("wait 180", "look 0 -40", "wait 30", "mouse 1");
+        int y = Top(8, 8);
+        Assert.Equal("", player.operateText.text);
+        Run("mouse 0");
+        Assert.Equal(y - 1, Top(8, 8));
+        Assert.Contains((8, y - 1, 8), Shown());
+        y = HoverAboveTheGround();
+        Run("mouse 1");
+        Assert.Equal(0, map.getBlock(8, y + 1, 8));
+        Assert.Contains((8, y + 1, 8), Shown());
+    }
+
+    [Fact]
+    public void TouchJoystickMovesAndRightDragTurns()
+    {
+        EnterAt(new Vector3(8f, 200f, 8f), true);
+        Run("touch 0 Began 100 100", "touch 0 Moved 300 100", "touch 0 Ended 300 100");
+        float x = player.transform.position.x;
+        Run("touch 0 Began 100 100", "touch 0 Moved 300 100", "wait 30", "touch 0 Ended 300 100");
+        Assert.InRange(player.transform.position.x - x, 5f, 5.5f);
+        Run("touch 1 Began 600 300", "touch 1 Moved 700 300");
+        Assert.Equal("rotation: (0, 50, 0)", player.rotationText.text);
+    }
+
+    [Fact]
+    public void TouchTapPlacesLongPressBreaksCancelStopsAndCornerJumps()
+    {
+        int y = HoverAboveTheGround();
+        Run("touch 1 Began 400 300", "touch 1 Canceled 400 300", "wait 70");
+        Assert.Equal(y, Top(8, 8));
+        Run("touch 1 Began 400 300", "touch 1 Ended 400 300");
+        Assert.Equal(y + 1, Top(8, 8));
+        Run("touch 1 Began 400 300", "wait 70", "touch 1 Ended 400 300");
+        Assert.Equal(-1, map.getBlock(8, y + 1, 8));
+        Run("hold Space 1", "wait 1", "hold Space 1", "wait 120", "touch 2 Began 700 100");
+        Assert.Equal("velocity: (0, 4, 0)", player.velocityText.text);
+    }
+
+    [Fact]
+    public void PlayerStateIsSavedAndRestored()
+    {
+        EnterAt(new Vector3(8f, 200f, 8f), true);
+        Run("look 10 0", "hold D 60", "wait 70");
+        Vector3 saved = player.transform.position;
+        Host.Start();
+        Run("click ToWorldList", "play 1");
+        Assert.Equal(saved, player.transform.position);
+        Assert.Equal("rotation: (0, 30, 0)", player.rotationText.text);
+        Run("wait 60");
+        Assert.Equal(200f, player.transform.position.y);
+    }
+
+    static void EnterAt(Vector3 position, bool flying)
+    {
+        new Data().NewWorld("w", "", 0f);
+        new Data().SavePlayerInfo("w", new Data.PlayerInfo(position, Vector3.zero, Vector3.zero, flying));
+        Host.Start();
+        Run("click ToWorldList", "play 1");
     }
 }

@@ -114,6 +114,7 @@ public class Player : MonoBehaviour {
         MouseDown();
         MouseRotation();
         KeyboardMove();
+        TouchUpdate();
         Fly();
         Jump();
         Velocity();
@@ -146,7 +147,7 @@ public class Player : MonoBehaviour {
 
     void Velocity() {
         if (!isFlying) {
-            velocity += new Vector3(0.0f, -gravity, 0.0f) * Time.deltaTime;
+            velocity += new Vector3(0.0f, gravity, 0.0f) * Time.deltaTime;
         }
         controller.Move(velocity * Time.deltaTime);
         if (controller.collisionFlags == CollisionFlags.Below) {
@@ -515,7 +516,7 @@ public class Player : MonoBehaviour {
     }
 
     void RightTouchCancel(Vector2 pos) {
-
+        rightTouchVaild = false;
     }
 
     void JumpButtonDown()
