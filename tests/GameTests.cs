@@ -8,14 +8,19 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // the game as the host runs it, on a fresh data folder each test
-public class GameTests
+public class GameTests : IDisposable
 {
-    readonly Data data = new GameObject("Data").AddComponent<Data>();
+    readonly Data data = new Data();
 
     public GameTests()
     {
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "blockworld-tests", Guid.NewGuid().ToString());
         Host.Start();
+    }
+
+    public void Dispose()
+    {
+        if (Directory.Exists(Application.persistentDataPath)) Directory.Delete(Application.persistentDataPath, true);
     }
 
     static void Run(params string[] commands)
@@ -137,13 +142,17 @@ public class GameTests
     }
 
     [Fact]
-    public void EnteringAWorldLoadsTheChunksAroundTheSavedPlace()
+    public void EnteringAWorldLoadsTheChunksAroundTheSavedPlaceAndDropsThemFarAway()
     {
         EnterAt(new Vector3(40f, 200f, -20f), true);
         Assert.Equal(new Vector3(40f, 200f, -20f), player.transform.position);
         for (int cx = 1; cx <= 3; cx++)
             for (int cz = -3; cz <= -1; cz++)
                 Assert.Equal(ChunkStatus.BlockLoaded, map.getChunkStatus(cx, cz));
+        player.transform.position = new Vector3(140f, 200f, -20f);
+        Run("wait 10");
+        Assert.Equal(ChunkStatus.Unload, map.getChunkStatus(2, -2));
+        Assert.Equal(ChunkStatus.BlockLoaded, map.getChunkStatus(8, -2));
     }
 
     [Fact]
@@ -252,10 +261,10 @@ public class GameTests
         Assert.Equal(200f, player.transform.position.y);
     }
 
-    static void EnterAt(Vector3 position, bool flying)
+    void EnterAt(Vector3 position, bool flying)
     {
-        new Data().NewWorld("w", "", 0f);
-        new Data().SavePlayerInfo("w", new Data.PlayerInfo(position, Vector3.zero, Vector3.zero, flying));
+        data.NewWorld("w", "", 0f);
+        data.SavePlayerInfo("w", new Data.PlayerInfo(position, Vector3.zero, Vector3.zero, flying));
         Host.Start();
         Run("click ToWorldList", "play 1");
     }
