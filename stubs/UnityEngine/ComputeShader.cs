@@ -27,15 +27,18 @@ namespace UnityEngine
         public void Dispatch(int kernelIndex, int groupsX, int groupsY, int groupsZ)
         {
             float[] result = buffers["Result"].data;
-            float q = floats["q"];
+            float q = floats["q"], k = floats["k"], b = floats["b"], x0 = floats["x0"], z0 = floats["z0"], arg1 = floats["arg1"], arg2 = floats["arg2"];
+            perms = ints["perm"];
+            corners = ints["simplex"];
             for (int j = 0; j < groupsY * 4; j++)
                 for (int i = 0; i < groupsX * 4; i++)
-                    result[j * 16 + i] = floats["k"] * noise((floats["x0"] + i) * q, (floats["z0"] + j) * q, floats["arg1"], floats["arg2"]) + floats["b"];
+                    result[j * 16 + i] = k * noise((x0 + i) * q, (z0 + j) * q, arg1, arg2) + b;
         }
 
         // the int arrays hold one value in each group of four, as HLSL pads them
-        int perm(int i) => ints["perm"][i * 4];
-        int simplex(int c, int k) => ints["simplex"][(c * 4 + k) * 4];
+        int[] perms, corners;
+        int perm(int i) => perms[i * 4];
+        int simplex(int c, int k) => corners[(c * 4 + k) * 4];
 
         // 4-D simplex noise in -1..1
         float noise(float x, float y, float z, float w)

@@ -164,9 +164,10 @@ namespace UnityEngine
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 
+        // the scene must not change while this is enumerated
         public static IEnumerable<T> FindAll<T>()
         {
-            foreach (GameObject o in objects.ToArray())
+            foreach (GameObject o in objects)
                 if (o.activeInHierarchy)
                     foreach (Component c in o.components)
                         if (c is T t) yield return t;
