@@ -53,7 +53,7 @@ public class GameTests : IDisposable
         }).ToArray();
         Assert.Equal(heights[0], heights[1]);
         Assert.NotEqual(heights[0], heights[2]);
-        Assert.All(heights.SelectMany(h => h), h => Assert.InRange(h, 0, Map.maxHeight()));
+        Assert.All(heights.SelectMany(h => h), h => Assert.InRange(h, Map.heightConfigs.Sum(c => c.b - c.k), Map.maxHeight()));
     }
 
     [Fact]
@@ -149,10 +149,16 @@ public class GameTests : IDisposable
         for (int cx = 1; cx <= 3; cx++)
             for (int cz = -3; cz <= -1; cz++)
                 Assert.Equal(ChunkStatus.BlockLoaded, map.getChunkStatus(cx, cz));
+        int y = Top(40, -20);
+        map.deleteBlock(40, y, -20);
         player.transform.position = new Vector3(140f, 200f, -20f);
         Run("wait 10");
         Assert.Equal(ChunkStatus.Unload, map.getChunkStatus(2, -2));
         Assert.Equal(ChunkStatus.BlockLoaded, map.getChunkStatus(8, -2));
+        player.transform.position = new Vector3(40f, 200f, -20f);
+        Run("wait 10");
+        Assert.Equal(y - 1, Top(40, -20));
+        Assert.Contains((40, y - 1, -20), Shown());
     }
 
     [Fact]
@@ -225,10 +231,13 @@ public class GameTests : IDisposable
     public void TouchJoystickMovesAndRightDragTurns()
     {
         EnterAt(new Vector3(8f, 200f, 8f), true);
-        Run("touch 0 Began 100 100", "touch 0 Moved 300 100", "touch 0 Ended 300 100");
-        float x = player.transform.position.x;
-        Run("touch 0 Began 100 100", "touch 0 Moved 300 100", "wait 30", "touch 0 Ended 300 100");
-        Assert.InRange(player.transform.position.x - x, 5f, 5.5f);
+        GameObject.Find("Canvas").GetComponent<RectTransform>().rect = new Rect { width = 400f, height = 300f };
+        Vector3 start = player.transform.position;
+        Run("touch 0 Began 100 100", "wait 10");
+        Assert.Equal(start, player.transform.position);
+        Run("touch 0 Moved 340 100", "wait 30", "touch 0 Ended 340 100");
+        Assert.InRange(player.transform.position.x - start.x, 5f, 5.5f);
+        Assert.Equal(start.z, player.transform.position.z);
         Run("touch 1 Began 600 300", "touch 1 Moved 700 300");
         Assert.Equal("rotation: (0, 50, 0)", player.rotationText.text);
     }
@@ -242,7 +251,10 @@ public class GameTests : IDisposable
         Run("touch 1 Began 400 300", "touch 1 Ended 400 300");
         Assert.Equal(y + 1, Top(8, 8));
         Run("touch 1 Began 400 300", "wait 70", "touch 1 Ended 400 300");
-        Assert.Equal(-1, map.getBlock(8, y + 1, 8));
+        Assert.Equal(y, Top(8, 8));
+        float height = player.transform.position.y;
+        Run("touch 2 Began 700 100", "wait 59", "touch 2 Ended 700 100");
+        Assert.Equal(height + 5f, player.transform.position.y, 3);
         Run("hold Space 1", "wait 1", "hold Space 1", "wait 120", "touch 2 Began 700 100");
         Assert.Equal("velocity: (0, 4, 0)", player.velocityText.text);
     }

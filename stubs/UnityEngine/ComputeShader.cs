@@ -6,8 +6,10 @@ namespace UnityEngine
 {
     public class ComputeBuffer
     {
+        // count elements of stride bytes; the kernel writes element n at byte n * stride, GetData reads from byte 0
         internal float[] data;
-        public ComputeBuffer(int count, int stride) { data = new float[count]; }
+        internal int stride;
+        public ComputeBuffer(int count, int stride) { this.stride = stride; data = new float[count * stride / sizeof(float)]; }
         public void GetData(float[] output) { Array.Copy(data, output, output.Length); }
         public void Release() { data = null; }
     }
@@ -26,13 +28,13 @@ namespace UnityEngine
         // CSMain, 4x4 threads a group: Result[j*16 + i] = k * noise((x0 + i) * q, (z0 + j) * q, arg1, arg2) + b
         public void Dispatch(int kernelIndex, int groupsX, int groupsY, int groupsZ)
         {
-            float[] result = buffers["Result"].data;
+            ComputeBuffer result = buffers["Result"];
             float q = floats["q"], k = floats["k"], b = floats["b"], x0 = floats["x0"], z0 = floats["z0"], arg1 = floats["arg1"], arg2 = floats["arg2"];
             perms = ints["perm"];
             corners = ints["simplex"];
             for (int j = 0; j < groupsY * 4; j++)
                 for (int i = 0; i < groupsX * 4; i++)
-                    result[j * 16 + i] = k * noise((x0 + i) * q, (z0 + j) * q, arg1, arg2) + b;
+                    result.data[(j * 16 + i) * result.stride / sizeof(float)] = k * noise((x0 + i) * q, (z0 + j) * q, arg1, arg2) + b;
         }
 
         // the int arrays hold one value in each group of four, as HLSL pads them

@@ -7,6 +7,7 @@ public class Map : MonoBehaviour {
         public ChunkStatus status = ChunkStatus.Calced;
         public int[,,] blocks = new int[16, 256, 16];//[x, y, z], -1 is air
         public Dictionary<int, GameObject> shown = new Dictionary<int, GameObject>();
+        public bool edited = false;//an edited chunk keeps its blocks when unloaded
     }
 
     //the terrain's height is their sum, within 0..255
@@ -99,10 +100,13 @@ public class Map : MonoBehaviour {
     }
 
     public void unloadChunk(int cx, int cz) {
-        foreach (GameObject block in chunks[(cx, cz)].shown.Values) {
+        Chunk chunk = chunks[(cx, cz)];
+        foreach (GameObject block in chunk.shown.Values) {
             Destroy(block);
         }
-        chunks.Remove((cx, cz));
+        chunk.shown.Clear();
+        chunk.status = ChunkStatus.Unload;
+        if (!chunk.edited) chunks.Remove((cx, cz));
     }
 
     //-1 is air; below the world and in chunks not computed count as solid
@@ -113,7 +117,10 @@ public class Map : MonoBehaviour {
     }
 
     void setBlock(int type, int x, int y, int z) {
-        if (y >= 0 && y < 256 && chunks.TryGetValue((x >> 4, z >> 4), out Chunk chunk)) chunk.blocks[x & 15, y, z & 15] = type;
+        if (y >= 0 && y < 256 && chunks.TryGetValue((x >> 4, z >> 4), out Chunk chunk)) {
+            chunk.blocks[x & 15, y, z & 15] = type;
+            chunk.edited = true;
+        }
     }
 
     public void addBlock(int type, int x, int y, int z) { setBlock(type, x, y, z); }

@@ -23,6 +23,7 @@ public class Player : MonoBehaviour {
     float lastUpTime = 0;
     float lastJumpTime = 0;
     bool tryUp = false;
+    bool jumpButtonPressed = false;
     bool tryDowm = false;
     bool isFlying = false;
     bool mouseLeftDown = false;
@@ -258,7 +259,7 @@ public class Player : MonoBehaviour {
         Move(delta);
 
         bool lastDown = tryUp;
-        tryUp = Input.GetKey(KeyCode.Space);
+        tryUp = Input.GetKey(KeyCode.Space) || jumpButtonPressed;
         if (lastDown == false && tryUp) {
             TryUp();
         }
@@ -406,13 +407,13 @@ public class Player : MonoBehaviour {
     {
         joystick.SetActive(true);
         SetJoystickPos(pos);
-        SetStickPos(pos);
+        SetStickPos(Vector2.zero);
     }
 
     void LeftTouchMove(Vector2 pos)
     {
         Vector2 joystickPos = joystick.GetComponent<RectTransform>().anchoredPosition;
-        Vector2 stickPos = pos - joystickPos;
+        Vector2 stickPos = new Vector2(pos.x / Screen.width * canvasRT.rect.width, pos.y / Screen.height * canvasRT.rect.height) - joystickPos;
         float sd = stickPos.sqrMagnitude;
         float jr2 = joystickRadius * joystickRadius;
         if (sd > 4f * jr2)
@@ -424,7 +425,7 @@ public class Player : MonoBehaviour {
         {
             isSprinting = false;
         }
-        SetStickPos(stickPos);
+        stick.GetComponent<RectTransform>().anchoredPosition = stickPos;
     }
 
     void LeftTouchUpdate()
@@ -483,6 +484,7 @@ public class Player : MonoBehaviour {
                 map.deleteBlock((int)pos.x, (int)pos.y, (int)pos.z);
                 map.updateRound((int)pos.x, (int)pos.y, (int)pos.z);
                 operateText.text = "Operate: Destroy(" + pos.x.ToString() + "," + pos.y.ToString() + "," + pos.z.ToString() + ")";
+                rightTouchVaild = false;
             }
         }
     }
@@ -522,10 +524,12 @@ public class Player : MonoBehaviour {
     void JumpButtonDown()
     {
         tryUp = true;
+        jumpButtonPressed = true;
     }
 
     void JumpButtonUp()
     {
         tryUp = false;
+        jumpButtonPressed = false;
     }
 }

@@ -46,7 +46,7 @@ namespace SimplexNoise
         public float[,] calc(NoiseConfig t, float arg, int cx, int cz)
         {
             var cs = computeShader;
-            var output = new ComputeBuffer(256, 1024);
+            var output = new ComputeBuffer(256, sizeof(float));
             cs.SetBuffer(kernal, "Result", output);
             cs.SetFloat("x0", cx * 16);
             cs.SetFloat("z0", cz * 16);
@@ -72,7 +72,7 @@ namespace SimplexNoise
         public float[,] calc(NoiseConfigError t, float arg, int cx, int cz)
         {
             var cs = computeShader;
-            var output = new ComputeBuffer(256, 1024);
+            var output = new ComputeBuffer(256, sizeof(float));
             cs.SetBuffer(kernal, "Result", output);
             cs.SetFloat("x0", cx * 16);
             cs.SetFloat("z0", cz * 16);
