@@ -24,7 +24,7 @@ public class Player : MonoBehaviour {
     float lastJumpTime = 0;
     bool tryUp = false;
     bool jumpButtonPressed = false;
-    bool tryDowm = false;
+    bool tryDown = false;
     bool isFlying = false;
     bool mouseLeftDown = false;
     bool mouseRightDown = false;
@@ -37,7 +37,7 @@ public class Player : MonoBehaviour {
     Vector2 rightTouchStartPos;
     Vector2 rightTouchLastPos;
     float rightTouchStartTime;
-    bool rightTouchVaild;
+    bool rightTouchValid;
     public float gravity = -9.81f;
     public float walkSpeed = 3f;
     public float sprintSpeed = 5f;
@@ -190,7 +190,7 @@ public class Player : MonoBehaviour {
                 controller.Move(this.transform.TransformDirection(new Vector3(0.0f, flyVerticalSpeed * Time.deltaTime, 0.0f)));
             }
         }
-        if (tryDowm)
+        if (tryDown)
         {
             controller.Move(this.transform.TransformDirection(new Vector3(0.0f, -flyVerticalSpeed * Time.deltaTime, 0.0f)));
         }
@@ -263,7 +263,7 @@ public class Player : MonoBehaviour {
         if (lastDown == false && tryUp) {
             TryUp();
         }
-        tryDowm = Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift);
+        tryDown = Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift);
     }
 
     void MouseRotation() {
@@ -454,7 +454,7 @@ public class Player : MonoBehaviour {
         rightTouchStartPos = pos;
         rightTouchLastPos = pos;
         rightTouchStartTime = Time.time;
-        rightTouchVaild = true;
+        rightTouchValid = true;
     }
 
     void RightTouchMove(Vector2 pos)
@@ -464,13 +464,13 @@ public class Player : MonoBehaviour {
         rightTouchLastPos = pos;
         if ((pos - rightTouchStartPos).sqrMagnitude > maxValidDelta * maxValidDelta)
         {
-            rightTouchVaild = false;
+            rightTouchValid = false;
         }
     }
 
     void RightTouchUpdate()
     {
-        if(!rightTouchVaild)
+        if(!rightTouchValid)
         {
             return;
         }
@@ -484,13 +484,13 @@ public class Player : MonoBehaviour {
                 map.deleteBlock((int)pos.x, (int)pos.y, (int)pos.z);
                 map.updateRound((int)pos.x, (int)pos.y, (int)pos.z);
                 operateText.text = "Operate: Destroy(" + pos.x.ToString() + "," + pos.y.ToString() + "," + pos.z.ToString() + ")";
-                rightTouchVaild = false;
+                rightTouchValid = false;
             }
         }
     }
 
     void RightTouchEnd(Vector2 pos) {
-        if (!rightTouchVaild)
+        if (!rightTouchValid)
         {
             return;
         }
@@ -514,11 +514,11 @@ public class Player : MonoBehaviour {
                 operateText.text = "Operate: Place(" + pos2.x.ToString() + "," + pos2.y.ToString() + "," + pos2.z.ToString() + ") Stone";
             }
         }
-        rightTouchVaild = false;
+        rightTouchValid = false;
     }
 
     void RightTouchCancel(Vector2 pos) {
-        rightTouchVaild = false;
+        rightTouchValid = false;
     }
 
     void JumpButtonDown()

@@ -5,7 +5,7 @@ namespace SimplexNoise
     public class Noise
     {
         private ComputeShader computeShader;
-        private int kernal;
+        private int kernel;
         private float seed;
         private NoiseConfig config_height1, config_height2, config_height3, config_precipitation, config_soil, config_grassPeak;
         private readonly float[] SEED_RANDOM_CONSTANT = { 0.6f, -3.1415925f, 54.782f, -1428.57f, 333.35f, 6.6f,
@@ -15,7 +15,7 @@ namespace SimplexNoise
         {
             this.seed = seed;
             this.computeShader = computeShader;
-            kernal = computeShader.FindKernel("CSMain");
+            kernel = computeShader.FindKernel("CSMain");
             computeShader.SetFloat("arg1", seed);
 
             int[] tmp_perm = new int[SimplexNoise.perm.Length * 4];
@@ -47,14 +47,14 @@ namespace SimplexNoise
         {
             var cs = computeShader;
             var output = new ComputeBuffer(256, sizeof(float));
-            cs.SetBuffer(kernal, "Result", output);
+            cs.SetBuffer(kernel, "Result", output);
             cs.SetFloat("x0", cx * 16);
             cs.SetFloat("z0", cz * 16);
             cs.SetFloat("arg2", arg);
             cs.SetFloat("k", t.k);
             cs.SetFloat("b", t.b);
             cs.SetFloat("q", t.q);
-            cs.Dispatch(kernal,4,4,1);
+            cs.Dispatch(kernel,4,4,1);
             float[] cs_data = new float[256];
             output.GetData(cs_data);
             output.Release();
@@ -73,14 +73,14 @@ namespace SimplexNoise
         {
             var cs = computeShader;
             var output = new ComputeBuffer(256, sizeof(float));
-            cs.SetBuffer(kernal, "Result", output);
+            cs.SetBuffer(kernel, "Result", output);
             cs.SetFloat("x0", cx * 16);
             cs.SetFloat("z0", cz * 16);
             cs.SetFloat("arg2", arg);
             cs.SetFloat("k", t.k);
             cs.SetFloat("b", t.b);
             cs.SetFloat("q", t.q);
-            cs.Dispatch(kernal, 4, 4, 1);
+            cs.Dispatch(kernel, 4, 4, 1);
             float[] cs_data = new float[256];
             output.GetData(cs_data);
             output.Release();
