@@ -220,6 +220,11 @@ namespace UnityEngine
         public static int sleepTimeout;
     }
 
+    public static class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+    }
+
     public enum KeyCode { Space, LeftShift, RightShift, LeftControl, W, A, S, D }
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 

@@ -27,7 +27,7 @@ public class EventSystem : MonoBehaviour
         string[] list = data.GetWorldsList();
         for(int i = 0; i < list.Length; i++)
         {
-            GameObject item = Instantiate(ItemPrefab, new Vector3(0f, 0f, 0f), Quaternion.Euler(0f, 0f, 0f), ListContent.transform);
+            GameObject item = Instantiate(ItemPrefab, Vector3.zero, Quaternion.identity, ListContent.transform);
             string name = list[i];
             print(name);
             item.GetComponent<WorldItem>().Name.text = name;

@@ -86,7 +86,7 @@ public class Player : MonoBehaviour {
     void Start() {
         controller = GetComponent<CharacterController>();
         canvasRT = GameObject.Find("Canvas").GetComponent<RectTransform>();
-        Screen.sleepTimeout = -1;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
     }
 
     public void startActive() {

@@ -45,16 +45,15 @@ namespace SimplexNoise
         //核心方法：噪声计算。噪声函数采样，噪声函数参数，随机常数
         public float[,] calc(NoiseConfig t, float arg, int cx, int cz)
         {
-            var cs = computeShader;
             var output = new ComputeBuffer(256, sizeof(float));
-            cs.SetBuffer(kernel, "Result", output);
-            cs.SetFloat("x0", cx * 16);
-            cs.SetFloat("z0", cz * 16);
-            cs.SetFloat("arg2", arg);
-            cs.SetFloat("k", t.k);
-            cs.SetFloat("b", t.b);
-            cs.SetFloat("q", t.q);
-            cs.Dispatch(kernel,4,4,1);
+            computeShader.SetBuffer(kernel, "Result", output);
+            computeShader.SetFloat("x0", cx * 16);
+            computeShader.SetFloat("z0", cz * 16);
+            computeShader.SetFloat("arg2", arg);
+            computeShader.SetFloat("k", t.k);
+            computeShader.SetFloat("b", t.b);
+            computeShader.SetFloat("q", t.q);
+            computeShader.Dispatch(kernel,4,4,1);
             float[] cs_data = new float[256];
             output.GetData(cs_data);
             output.Release();
@@ -71,16 +70,15 @@ namespace SimplexNoise
 
         public float[,] calc(NoiseConfigError t, float arg, int cx, int cz)
         {
-            var cs = computeShader;
             var output = new ComputeBuffer(256, sizeof(float));
-            cs.SetBuffer(kernel, "Result", output);
-            cs.SetFloat("x0", cx * 16);
-            cs.SetFloat("z0", cz * 16);
-            cs.SetFloat("arg2", arg);
-            cs.SetFloat("k", t.k);
-            cs.SetFloat("b", t.b);
-            cs.SetFloat("q", t.q);
-            cs.Dispatch(kernel, 4, 4, 1);
+            computeShader.SetBuffer(kernel, "Result", output);
+            computeShader.SetFloat("x0", cx * 16);
+            computeShader.SetFloat("z0", cz * 16);
+            computeShader.SetFloat("arg2", arg);
+            computeShader.SetFloat("k", t.k);
+            computeShader.SetFloat("b", t.b);
+            computeShader.SetFloat("q", t.q);
+            computeShader.Dispatch(kernel, 4, 4, 1);
             float[] cs_data = new float[256];
             output.GetData(cs_data);
             output.Release();
